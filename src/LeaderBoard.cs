@@ -20,7 +20,7 @@ public class LeaderBoard : MonoBehaviour
     public Sprite spr;
     private int numCoefficient;
     private string gameName;
-    private readonly string link = "http://203.0.113.1/leaderboard/inapp/public/";
+    public string link = "http://203.0.113.1/leaderboard/inapp/public/";
     private readonly string get_send_score = "get_send_score";
     private readonly string get_send_score_day = "get_send_score_day";
     private readonly string get_send_score_week = "get_send_score_week";
