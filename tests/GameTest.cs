@@ -101,4 +101,19 @@ public abstract class GameTest : IDisposable
     }
 
     protected static readonly string[] Empty = Enumerable.Repeat("........", 8).ToArray();
+
+    /// <summary>Two free cells in each row and column: single cells fit, the 3×3 never does.</summary>
+    protected static readonly string[] Sparse = { "..######", "#..#####", "##..####", "###..###", "####..##", "#####..#", "######..", ".######." };
+
+    /// <summary>
+    /// Plays a saved game with that score to its end, from the home screen or the last game-over
+    /// panel: the single cell leaves only 3×3 pieces.
+    /// </summary>
+    protected static void EndGame(int score)
+    {
+        SaveGame(Sparse, score, 0, 3, 3);
+        Do(Layer ? "click over_home" : "click play", "wait 3");
+        Drag(Layer.blocks[0], 0, 0);
+        Do("wait 9");
+    }
 }

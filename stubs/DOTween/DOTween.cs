@@ -33,6 +33,7 @@ namespace DG.Tweening
         static Tween()
         {
             Engine.Frame += Advance;
+            Engine.Cleared += running.Clear;
         }
 
         /// <summary>begin is called when the tween starts and returns what sets the eased progress.</summary>

@@ -27,6 +27,9 @@ namespace UnityEngine
         /// <summary>Runs once a frame after the behaviours, with the frame's delta time (tweens).</summary>
         public static event Action<float> Frame;
 
+        /// <summary>Raised by Reset, for the plug-ins to drop what they run.</summary>
+        public static event Action Cleared;
+
         /// <summary>Set by Application.Quit.</summary>
         public static bool quit { get; internal set; }
 
@@ -115,6 +118,7 @@ namespace UnityEngine
             pendingKeys.Clear();
             quit = false;
             PlayerPrefs.Reload();
+            Cleared?.Invoke();
         }
 
         public static void RunFrame(float deltaTime)
