@@ -238,14 +238,13 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
             {
                 do
                 {
-                    // The id range grows with score: below 3000 ids 0-11, above 3000 and below
-                    // 5000 ids 0-12, otherwise 0-13. A score of exactly 3000 falls into the last
-                    // branch.
+                    // The id range grows with score: below 3000 ids 0-11, from 3000 to below
+                    // 5000 ids 0-12, otherwise 0-13.
                     if (m_score < 3000)
                     {
                         idRandom = UnityEngine.Random.Range(0, 12);
                     }
-                    else if (3000 < m_score && m_score < 5000)
+                    else if (3000 <= m_score && m_score < 5000)
                     {
                         idRandom = UnityEngine.Random.Range(0, 13);
                     }
@@ -263,7 +262,7 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
                     {
                         idRandom = UnityEngine.Random.Range(0, 12);
                     }
-                    else if (3000 < m_score && m_score < 5000)
+                    else if (3000 <= m_score && m_score < 5000)
                     {
                         idRandom = UnityEngine.Random.Range(0, 13);
                     }
@@ -418,7 +417,7 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
     }
 
     /// <summary>
-    /// The label shows num + 1, so Txtscore reads one more than the value being tweened.
+    /// The label shows the value being tweened.
     /// </summary>
     public int Number
     {
@@ -426,7 +425,7 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
         set
         {
             num = value;
-            Txtscore.text = (num + 1).ToString();
+            Txtscore.text = num.ToString();
         }
     }
 
@@ -507,11 +506,9 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
             }
         }
         PlayerPrefs.SetInt("Score_cur", m_score);
-        // The JSON is written after this Save call, so it is only on disk once PlayerPrefs is
-        // flushed again or the application exits normally.
-        PlayerPrefs.Save();
         string data = JsonUtility.ToJson(list, true);
         PlayerPrefs.SetString("MapData", data);
+        PlayerPrefs.Save();
     }
 
     /// <summary>
@@ -687,7 +684,7 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
                 Efect(2, po);
                 SoundManager.PlaySound("sound_amazing");
             }
-            else if (count >= Data.col_row * 5)
+            else
             {
                 addScore = 9 * count * 4;
                 Efect(3, po);

@@ -42,7 +42,7 @@ public class GameOver : MonoBehaviour
         set
         {
             numScore = value;
-            Txtscore.text = (numScore+1).ToString();
+            Txtscore.text = numScore.ToString();
         }
     }
 
@@ -54,7 +54,7 @@ public class GameOver : MonoBehaviour
         set
         {
             numBest = value;
-            TxtHigh.text = (numBest+1).ToString();
+            TxtHigh.text = numBest.ToString();
         }
     }
 

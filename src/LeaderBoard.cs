@@ -105,7 +105,7 @@ public class LeaderBoard : MonoBehaviour
         }
         else
         {
-            RequestSuccess(www.text, score + 1);
+            RequestSuccess(www.text, score);
         }
     }
 
@@ -171,7 +171,7 @@ public class LeaderBoard : MonoBehaviour
         }
         else
         {
-            RequestSuccessDay(www.text, score + 1);
+            RequestSuccessDay(www.text, score);
             Debug.Log(www.text);
         }
     }
@@ -234,7 +234,7 @@ public class LeaderBoard : MonoBehaviour
         }
         else
         {
-            RequestSuccessWeek(www.text, score + 1);
+            RequestSuccessWeek(www.text, score);
             Debug.Log(www.text);
         }
     }

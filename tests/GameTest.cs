@@ -77,7 +77,7 @@ public abstract class GameTest : IDisposable
     /// <summary>Plays from the home screen until the board is ready.</summary>
     protected static void Play()
     {
-        Do("click play", "wait 3");
+        Do("click play", "wait 4");
     }
 
     /// <summary>Drags the tray piece to put its top-left cell on board cell (i, j), then waits for it to land.</summary>
@@ -112,7 +112,7 @@ public abstract class GameTest : IDisposable
     protected static void EndGame(int score)
     {
         SaveGame(Sparse, score, 0, 3, 3);
-        Do(Layer ? "click over_home" : "click play", "wait 3");
+        Do(Layer ? "click over_home" : "click play", "wait 4");
         Drag(Layer.blocks[0], 0, 0);
         Do("wait 9");
     }
