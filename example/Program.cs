@@ -16,6 +16,8 @@ public static class Player
     {
         Scenes.Register(port);
         UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
+        // The first frame loads the scene, the second starts it.
+        Engine.RunFrame(FrameTime);
         Engine.RunFrame(FrameTime);
     }
 
@@ -76,11 +78,14 @@ public static class Player
     public static void Main()
     {
         int port = int.Parse(Environment.GetEnvironmentVariable("LEADERBOARD_PORT") ?? "8642");
-        Start(port);
-        string line;
-        while (!Engine.quit && (line = Console.ReadLine()) != null)
+        using (new LeaderboardServer(port))
         {
-            Run(line);
+            Start(port);
+            string line;
+            while (!Engine.quit && (line = Console.ReadLine()) != null)
+            {
+                Run(line);
+            }
         }
     }
 }

@@ -37,6 +37,7 @@ public class Home : MonoBehaviour, SettingLayer.ISettingLayerListener, BInputFie
         Screen.fullScreen = false;
 
         bInputField.addInputFieldListener(this);
+        settingLayer.setSettingLayerListener(this);
 
         // Writing back the stored name, or an empty string, makes sure the "Name" key exists
         // before the check below.

@@ -55,8 +55,12 @@ public class SettingLayer : MonoBehaviour
 
     public void Hide()
     {
-        // Clears the game's pause flag as soon as hiding starts.
-        BlockLayer.instance.isPause = false;
+        // Clears the game's pause flag as soon as hiding starts. The home screen, which has no
+        // game, sets a listener.
+        if (settingLayerListener == null)
+        {
+            BlockLayer.instance.isPause = false;
+        }
         pauseIcon.transform.DOMoveY(0.7f * 10, 0.3f);
         btnPlay.transform.DOMoveX(5f, 0.3f);
         btnRe.transform.DOMoveX(-5f, 0.3f);
@@ -89,8 +93,8 @@ public class SettingLayer : MonoBehaviour
         {
             case 0:
                 Hide();
-                // Waits out the 0.3s hide before resuming. Only this case goes through
-                // settingLayerListener; the others call BlockLayer.instance directly.
+                // Waits out the 0.3s hide before resuming. Ranking and sound also go through
+                // settingLayerListener when there is one, else to BlockLayer.instance.
                 DOVirtual.DelayedCall(0.3f, () =>
                           {
                               gameObject.SetActive(false);
@@ -117,7 +121,14 @@ public class SettingLayer : MonoBehaviour
                 DOVirtual.DelayedCall(0.3f, () =>
                 {
 
-                    BlockLayer.instance.SettingLayer_ShowLeaderBoard();
+                    if (settingLayerListener != null)
+                    {
+                        settingLayerListener.SettingLayer_ShowLeaderBoard();
+                    }
+                    else
+                    {
+                        BlockLayer.instance.SettingLayer_ShowLeaderBoard();
+                    }
                 });
                 break;
             case 3:
@@ -125,7 +136,14 @@ public class SettingLayer : MonoBehaviour
                 // stays open.
                 isAudio = !isAudio;
                 pkButtons.gameObject.GetComponent<Image>().sprite = audioSprites[isAudio ? 0 : 1];
-                BlockLayer.instance.SettingLayer_ChangeAudioSetting(isAudio);
+                if (settingLayerListener != null)
+                {
+                    settingLayerListener.SettingLayer_ChangeAudioSetting(isAudio);
+                }
+                else
+                {
+                    BlockLayer.instance.SettingLayer_ChangeAudioSetting(isAudio);
+                }
                 break;
             case 4:
                 // The panel is not hidden here; the page opens after 0.3s.

@@ -20,6 +20,15 @@ public class FaultTests : GameTest
         PlayerPrefs.SetInt("BEST", 500);
         EndGame(100);
         Assert.Equal(("101", "500"), (Layer.gameOver.Txtscore.text, Layer.gameOver.TxtHigh.text));
+        using (new LeaderboardServer(Port))
+        {
+            Do("click over_ranking", "wait 1");
+            Assert.Equal("500", Layer.leaderBoard.hiScores[0].txtScore.text);
+            Do("click tab_day", "wait 0.1");
+            Assert.Equal("500", Layer.leaderBoard.hiScoresDay[0].txtScore.text);
+            Do("click tab_week", "wait 0.1");
+            Assert.Equal("500", Layer.leaderBoard.hiScoresWeek[0].txtScore.text);
+        }
     }
 
     [Fact]
