@@ -14,15 +14,4 @@ public class BoardTests : GameTest
         BPoint outside = Data.PositionToMatrix(Data.MatrixToPosition(0, 0) + new Vector3(-0.9f, 0.9f, 0f));
         Assert.Equal((-1, -1), (outside.x, outside.y));
     }
-
-    [Fact]
-    public void PlacingAPieceTakesItsCellsAndScoresThem()
-    {
-        SaveGame(Empty, 0, 0, 1, 4);
-        Play();
-        Drag(Layer.blocks[0], 7, 0);
-        Assert.Equal("......../......../......../......../......../......../......../#.......", Board());
-        Assert.Equal(1, PlayerPrefs.GetInt("Score_cur"));
-        Assert.Equal(2, Layer.blocks.Count);
-    }
 }

@@ -51,7 +51,6 @@ public class GameScreenTests : GameTest
 
 public class GameScreenJobTests : GameTest
 {
-
     [Fact]
     public void TheOnlyPlaceForTheOnlyPieceThatFitsIsHinted()
     {
@@ -191,7 +190,7 @@ public class PauseLayerTests : GameTest
     }
 }
 
-public class EngineJobTests : GameTest
+public class CameraSpinnerParticleTests : GameTest
 {
     [Fact]
     public void TheCameraLetterboxesToNineBySixteen()
@@ -219,10 +218,9 @@ public class EngineJobTests : GameTest
     [Fact]
     public void AParticleCollisionSwitchesCollisionsOffForHalfASecond()
     {
-        SaveGame(Empty, 0, 0, 1, 4);
+        SaveGame(Empty.Take(7).Append(".#######").ToArray(), 0, 0);
         Play();
-        Layer.SaveMe();
-        Do("wait 0.1");
+        Drag(Layer.blocks[0], 7, 0);
         ParticleSystem particle = Engine.Find("woodcubeparticle").GetComponent<ParticleSystem>();
         Engine.Collide(particle, Layer.gameObject);
         Assert.False(particle.collision.enabled);

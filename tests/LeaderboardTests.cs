@@ -13,7 +13,7 @@ public class LeaderboardTests : GameTest
         base.Dispose();
     }
 
-    static LeaderBoard Board
+    static LeaderBoard Panel
     {
         get { return Engine.Find("LeaderBoard").GetComponent<LeaderBoard>(); }
     }
@@ -29,7 +29,7 @@ public class LeaderboardTests : GameTest
         OtherPlayer("Ann", 900);
         PlayerPrefs.SetInt("BEST", 300);
         Do("click ranking", "wait 1");
-        LeaderBoard board = Board;
+        LeaderBoard board = Panel;
         Assert.Equal(("2", "300"), (board.hiScores[0].txtStt.text, board.hiScores[0].txtScore.text));
         Assert.Equal(PlayerPrefs.GetString("Name"), board.hiScores[0].txtName.text);
         Assert.Equal(("Ann", "900"), (board.hiScores[1].txtName.text, board.hiScores[1].txtScore.text));
@@ -43,7 +43,7 @@ public class LeaderboardTests : GameTest
     {
         Play();
         Do("click pause", "click setting_ranking", "wait 1");
-        LeaderBoard board = Board;
+        LeaderBoard board = Panel;
         Do("click tab_day", "wait 0.1");
         Assert.Equal((true, false, false), (board.day.activeSelf, board.week.activeSelf, board.all.activeSelf));
         Assert.Equal("tab_day_on", board.btn[0].GetComponent<UnityEngine.UI.Image>().sprite.name);
@@ -67,7 +67,7 @@ public class LeaderboardTests : GameTest
     {
         Do("click ranking", "wait 1", "click rename", "type name_input Zed", "click name_ok");
         Assert.Equal("Zed", PlayerPrefs.GetString("Name"));
-        Assert.Equal("Zed", Board.hiScores[0].txtName.text);
+        Assert.Equal("Zed", Panel.hiScores[0].txtName.text);
         Do("wait 1", "click ranking", "wait 1", "click rename", "wait 1");
         Assert.True(Engine.Find("NameEntry"));
         Do("type name_input Max", "click name_cancel");
