@@ -240,24 +240,14 @@ namespace UnityEngine
             }
             if (routine.Current is WaitForSeconds wait)
             {
-                waits[routine.Current] = Time.time + wait.seconds;
+                wait.until = Time.time + wait.seconds;
             }
             return true;
         }
 
-        private static readonly Dictionary<object, float> waits = new Dictionary<object, float>();
-
         private static bool Ready(object current)
         {
-            if (current != null && waits.TryGetValue(current, out float until))
-            {
-                if (Time.time < until)
-                {
-                    return false;
-                }
-                waits.Remove(current);
-            }
-            return true;
+            return !(current is WaitForSeconds wait) || Time.time >= wait.until;
         }
 
         internal static void Send(GameObject target, string method, params object[] args)

@@ -176,6 +176,7 @@ namespace UnityEngine
     public class WaitForSeconds
     {
         internal readonly float seconds;
+        internal float until;
 
         public WaitForSeconds(float seconds)
         {
