@@ -16,7 +16,6 @@ namespace UnityEngine
     /// <summary>An orthographic camera looking along +z; rect is its viewport, in screen fractions.</summary>
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public float depth;
         public float nearClipPlane = 0.3f;
