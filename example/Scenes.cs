@@ -209,6 +209,7 @@ public static class Scenes
         layer.highScoreUI = Make("NewBestUI");
         layer.highScoreUI.SetActive(false);
         layer.Txtscore = MakeText("Score", null);
+        layer.Txtscore.text = "0";
         layer.bgMusic = Music(o.transform);
         layer.image_button_sound = MakeButton("sound", null, layer.SetSound).gameObject.AddComponent<Image>();
         MakeButton("replay", null, layer.Replay);
