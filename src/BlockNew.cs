@@ -193,9 +193,7 @@ public class BlockNew : MonoBehaviour
             set_shadow(false);
         }
 
-        // Requires at least one active touch.
-        Touch touch = Input.GetTouch(0);
-        Ray ray = Camera.main.ScreenPointToRay(touch.position);
+        Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         Vector3 touchClamper = ray.origin + ray.direction * distance;
         Vector3 touchNow = touchClamper;
         Vector3 delta = touchNow - touchDown;
@@ -251,6 +249,8 @@ public class BlockNew : MonoBehaviour
         else
         {
             SoundManager.PlaySound("put1");
+            // A landing piece takes no more touches; its copy from the pool takes them again.
+            gameObject.GetComponent<BoxCollider2D>().enabled = false;
             // The landing point is the average of the covered cells' centres. Cells at x 0 and
             // 0.856 land at 0.428. The list is never empty here, because is_view is true only
             // after every cell was added.
@@ -297,6 +297,7 @@ public class BlockNew : MonoBehaviour
                BlockLayer.instance.CheckAndChangeSmallCell();
                BlockLayer.instance.SaveMap();
                BlockLayer.instance.CheckEnablePlay();
+               gameObject.GetComponent<BoxCollider2D>().enabled = true;
                ObjectPool.instance.PoolObject(gameObject, 0f);
 
            });

@@ -51,6 +51,7 @@ public class Cell : MonoBehaviour
 
         BlockLayer.instance.effects[i, j].small_cell.sprite = BlockLayer.instance.sprites_cell_small_gameover[id_image_small_cell];
         Vector3 v = new Vector3(BlockLayer.instance.effects[i, j].small_cell.transform.position.x, BlockLayer.instance.effects[i, j].small_cell.transform.position.y, transform.position.z + 0.11f);
+        BlockLayer.instance.effects[i, j].small_cell.transform.position = v;
         BlockLayer.instance.effects[i, j].small_cell.gameObject.SetActive(true);
 
         // Each row starts 0.1 s later, so row 7 starts at 0.7 s, and each cell fades over a random

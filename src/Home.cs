@@ -79,14 +79,15 @@ public class Home : MonoBehaviour, SettingLayer.ISettingLayerListener, BInputFie
 
     void Update()
     {
-        // Back closes the settings layer if it is open and quits only when nothing is open.
+        // Back closes the settings layer if it is open and quits only when nothing is open. The
+        // leaderboard closes itself.
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             if (settingLayer.gameObject.activeSelf)
             {
                 settingLayer.gameObject.SetActive(false);
             }
-            else
+            else if (!leaderBoard.gameObject.activeSelf)
             {
                 Application.Quit();
             }

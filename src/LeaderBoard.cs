@@ -93,7 +93,7 @@ public class LeaderBoard : MonoBehaviour
         var gameMode = "Normal";
         var playerName = PlayerPrefs.GetString("Name");
         var url = link + get_send_score + "?ime=" + imei + "&name_game=" + gameName + "&mode_game=" + gameMode +
-                  "&score=" + score + "&player_name=" + playerName;
+                  "&score=" + score + "&player_name=" + WWW.EscapeURL(playerName);
         var www = new WWW(url);
         yield return www;
         // The spinner is hidden on both success and failure, before branching.
@@ -157,7 +157,7 @@ public class LeaderBoard : MonoBehaviour
         var playerName = PlayerPrefs.GetString("Name");
         // The daily and weekly endpoints take different parameter names from the all-time one.
         // They send BEST without the coefficient.
-        var url = link + get_send_score_day + "?imei=" + imei + "&name=" + playerName + "&score=" + score + "&id_game=" +
+        var url = link + get_send_score_day + "?imei=" + imei + "&name=" + WWW.EscapeURL(playerName) + "&score=" + score + "&id_game=" +
                   gameName;
         var www = new WWW(url);
         Debug.Log(url);
@@ -222,7 +222,7 @@ public class LeaderBoard : MonoBehaviour
         var imei = SystemInfo.deviceUniqueIdentifier;
         var gameMode = "Normal";
         var playerName = PlayerPrefs.GetString("Name");
-        var url = link + get_send_score_week + "?imei=" + imei + "&name=" + playerName + "&score="
+        var url = link + get_send_score_week + "?imei=" + imei + "&name=" + WWW.EscapeURL(playerName) + "&score="
             + score + "&id_game=" + gameName;
         var www = new WWW(url);
         yield return www;

@@ -37,6 +37,18 @@ public class GameScreenTests : GameTest
     }
 
     [Fact]
+    public void APieceTouchedAgainWhileLandingLandsOnce()
+    {
+        SaveGame(Empty, 0, 0, 1, 4);
+        Play();
+        BlockNew single = Layer.blocks[0];
+        Drag(single, 7, 0, "wait 0.05");
+        Drag(single, 0, 7);
+        Assert.Equal("......../......../......../......../......../......../......../#.......", Board());
+        Assert.Equal(new[] { 1, 4 }, Layer.blocks.Select(b => b.id));
+    }
+
+    [Fact]
     public void FullRowsAndColumnsClearWithTheComboScoreEffectAndSound()
     {
         SaveGame(new[] { "#.......", "#.......", "#.......", "#.......", "#.......", "#.......", "#.......", ".#######" }, 0, 0);

@@ -80,13 +80,13 @@ public abstract class GameTest : IDisposable
         Do("click play", "wait 4");
     }
 
-    /// <summary>Drags the tray piece to put its top-left cell on board cell (i, j), then waits for it to land.</summary>
-    protected static void Drag(BlockNew block, int i, int j)
+    /// <summary>Drags the tray piece to put its top-left cell on board cell (i, j), then waits, by default for it to land.</summary>
+    protected static void Drag(BlockNew block, int i, int j, string wait = "wait 1")
     {
         BoxCollider2D box = block.GetComponent<BoxCollider2D>();
         Vector3 from = block.transform.position + Vector3.Scale(box.offset, block.transform.lossyScale);
         Vector3 to = Data.MatrixToPosition(i, j) + new Vector3(box.offset.x, -2.3f, 0f);
-        Do(Point("down", from), Point("move", to), "up", "wait 1");
+        Do(Point("down", from), Point("move", to), "up", wait);
     }
 
     static string Point(string command, Vector3 p)

@@ -65,14 +65,14 @@ public class LeaderboardTests : GameTest
     [Fact]
     public void RenameStoresTheTypedNameAndReloadsTheOpenBoardAndCancelLeavesIt()
     {
-        Do("click ranking", "wait 1", "click rename", "type name_input Zed", "click name_ok");
-        Assert.Equal("Zed", PlayerPrefs.GetString("Name"));
-        Assert.Equal("Zed", Panel.hiScores[0].txtName.text);
+        Do("click ranking", "wait 1", "click rename", "type name_input Zed & Co", "click name_ok");
+        Assert.Equal("Zed & Co", PlayerPrefs.GetString("Name"));
+        Assert.Equal(("Zed & Co", "Zed & Co"), (Panel.hiScores[0].txtName.text, Panel.hiScores[1].txtName.text));
         Do("wait 1", "click ranking", "wait 1", "click rename", "wait 1");
         Assert.True(Engine.Find("NameEntry"));
         Do("type name_input Max", "click name_cancel");
         Assert.False(Engine.Find("NameEntry"));
-        Assert.Equal("Zed", PlayerPrefs.GetString("Name"));
+        Assert.Equal("Zed & Co", PlayerPrefs.GetString("Name"));
     }
 
     [Fact]
@@ -120,10 +120,13 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void EscapeClosesTheSettingsPanelElseQuits()
+    public void EscapeClosesTheSettingsPanelOrTheLeaderboardElseQuits()
     {
         Do("click settings", "key Escape", "wait 0.5");
         Assert.False(Engine.Find("SettingLayer"));
+        Assert.False(Engine.quit);
+        Do("click ranking", "wait 1", "key Escape", "wait 1");
+        Assert.False(Engine.Find("LeaderBoard"));
         Assert.False(Engine.quit);
         Do("key Escape");
         Assert.True(Engine.quit);

@@ -59,31 +59,11 @@ namespace UnityEngine
         }
     }
 
-    public struct Touch
-    {
-        public Vector2 position;
-    }
-
     public static class Input
     {
         public static Vector3 mousePosition
         {
             get { return Engine.pointer; }
-        }
-
-        public static int touchCount
-        {
-            get { return Engine.pressed ? 1 : 0; }
-        }
-
-        /// <summary>The pointer, while it is pressed, is touch 0.</summary>
-        public static Touch GetTouch(int index)
-        {
-            if (index >= touchCount)
-            {
-                throw new ArgumentException("Index out of bounds.");
-            }
-            return new Touch { position = Engine.pointer };
         }
 
         public static bool GetKeyDown(KeyCode key)

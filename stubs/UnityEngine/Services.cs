@@ -154,6 +154,12 @@ namespace UnityEngine
                 error = e.Message;
             }
         }
+
+        /// <summary>Form encoding: a space becomes '+', reserved characters %XX.</summary>
+        public static string EscapeURL(string s)
+        {
+            return System.Net.WebUtility.UrlEncode(s);
+        }
     }
 }
 
