@@ -118,11 +118,7 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
         gameOver.addGameOverListener(this);
         leaderBoard.addLeaderBoardListener(this);
         blocks = new List<BlockNew>();
-        // The arrays made here are replaced at once by the return value of create_cells on the
-        // next line.
-        cells = new Cell[Data.col_row, Data.col_row];
         cells = create_cells(Data.col_row, transform);
-        effects = new Cell[Data.col_row, Data.col_row];
         effects = create_cells(Data.col_row, effect_objs.transform);
         allow_have_id_seven = false;
 
@@ -444,10 +440,6 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
     /// </summary>
     public void Block_Up()
     {
-        Vector3 _centerpo = Vector3.zero;
-        // Dividing a zero vector leaves it zero, and _centerpo is never read after this.
-        _centerpo /= listpointsShadow.Count;
-
         AddScore(listpointsShadow.Count);
 
         var center = Vector3.zero;

@@ -124,8 +124,7 @@ public class BlockNew : MonoBehaviour
             {
                 list_trans.Sort((Transform trans_pre, Transform trans_next) =>
                 {
-                    int e = 0;
-                    e = trans_pre.position.x.CompareTo(trans_next.position.x);
+                    int e = trans_pre.position.x.CompareTo(trans_next.position.x);
                     if (e != 0)
                         return -e;
                     return trans_next.position.y.CompareTo(trans_pre.transform.position.y);
@@ -135,8 +134,7 @@ public class BlockNew : MonoBehaviour
             {
                 list_trans.Sort((Transform trans_pre, Transform trans_next) =>
                 {
-                    int e = 0;
-                    e = trans_pre.position.x.CompareTo(trans_next.position.x);
+                    int e = trans_pre.position.x.CompareTo(trans_next.position.x);
                     if (e != 0)
                         return e;
                     return trans_next.position.y.CompareTo(trans_pre.transform.position.y);
@@ -194,9 +192,7 @@ public class BlockNew : MonoBehaviour
         }
 
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-        Vector3 touchClamper = ray.origin + ray.direction * distance;
-        Vector3 touchNow = touchClamper;
-        Vector3 delta = touchNow - touchDown;
+        Vector3 touchNow = ray.origin + ray.direction * distance;
         touchDown = touchNow;
         // The piece is drawn 2.3 units above the touch point and keeps its z.
         this.transform.position = new Vector3(touchNow.x - boxCenterX, touchNow.y + 2.3f, transform.position.z);
@@ -316,8 +312,6 @@ public class BlockNew : MonoBehaviour
         var pos = Data.PositionToMatrix(trans[0].position);
         for (int i = 0; i < this.trans.Length; i++)
         {
-            var t = this.trans[i];
-
             var p = change_localmaxtrix_to_worldmatrix(i, pos.x, pos.y);
 
             if (p.x < 0 || p.x > 7 || p.y < 0 || p.y > 7 || BlockLayer.instance.cells[p.x, p.y].gameObject.activeSelf)
@@ -331,8 +325,6 @@ public class BlockNew : MonoBehaviour
         {
             for (int i = 0; i < this.trans.Length; i++)
             {
-                var t = this.trans[i];
-
                 var p = change_localmaxtrix_to_worldmatrix(i, pos.x, pos.y);
                 BlockLayer.instance.listpointsShadow.Add(p);
             }
@@ -348,15 +340,13 @@ public class BlockNew : MonoBehaviour
     {
         Vector3 pos_small_cell;
         int id_cell_small;
-        Vector3 scale_small_cell; ;
+        Vector3 scale_small_cell;
         int k, m;
         float pos_z = 0;
 
         var pos = Data.PositionToMatrix(trans[0].position);
         for (int i = 0; i < this.trans.Length; i++)
         {
-            var t = this.trans[i];
-
             var p = change_localmaxtrix_to_worldmatrix(i, pos.x, pos.y);
 
             k = p.x;
@@ -432,10 +422,6 @@ public class BlockNew : MonoBehaviour
 
         for (int t = 0; t < trans.Length; t++)
         {
-            var tf = trans[t];
-            var v = tf.position;
-
-
             is_view = check_cell_enable_add_inmatrix(t, i, j);
 
             if (!is_view)
@@ -499,9 +485,6 @@ public class BlockNew : MonoBehaviour
         bool is_add = true;
         for (int t = 0; t < trans.Length; t++)
         {
-            var tf = trans[t];
-            var v = tf.position;
-
             is_add = check_cell_enable_add_inmatrix(t, i, j);
 
             if (!is_add)

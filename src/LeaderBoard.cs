@@ -153,7 +153,6 @@ public class LeaderBoard : MonoBehaviour
     {
         var score = PlayerPrefs.GetInt("BEST");
         var imei = SystemInfo.deviceUniqueIdentifier;
-        var gameMode = "Normal";
         var playerName = PlayerPrefs.GetString("Name");
         // The daily and weekly endpoints take different parameter names from the all-time one.
         // They send BEST without the coefficient.
@@ -220,7 +219,6 @@ public class LeaderBoard : MonoBehaviour
     {
         var score = PlayerPrefs.GetInt("BEST");
         var imei = SystemInfo.deviceUniqueIdentifier;
-        var gameMode = "Normal";
         var playerName = PlayerPrefs.GetString("Name");
         var url = link + get_send_score_week + "?imei=" + imei + "&name=" + WWW.EscapeURL(playerName) + "&score="
             + score + "&id_game=" + gameName;

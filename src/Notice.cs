@@ -15,7 +15,7 @@ public class Notice : MonoBehaviour, PKButton.IPKButtonListener
     public static void show()
     {
         // Every call adds another copy of the "Notice" prefab from Resources.
-        var i = Instantiate(Resources.Load<GameObject>("Notice"));
+        Instantiate(Resources.Load<GameObject>("Notice"));
     }
 
     public void PKButton_Clicked(int buttonIndex)

@@ -14,7 +14,7 @@ public class ParTest : MonoBehaviour {
     /// </summary>
     void OnParticleCollision(GameObject other)
     {
-        int numCollisionEvents = part.GetCollisionEvents(other, collisionEvents);
+        part.GetCollisionEvents(other, collisionEvents);
         ParticleSystem.CollisionModule c = part.collision;
         c.enabled = false;
         // Invoke looks the method up by name, so renaming OnParticleCollisionExit breaks the
