@@ -165,7 +165,7 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
                 _cell_temp.x_matrix = i;
 
                 // The flag passed is true only for rows below 7.
-                _cell_temp.SetSmallCell(cells_small_x[j], cells_small_y[i], sprites_cell_small[_id_cell_temp], cells_delta_sacle[j], cells_small_shadown_posx[j], i < 7 ? true : false, _id_cell_temp);
+                _cell_temp.SetSmallCell(cells_small_x[j], cells_small_y[i], sprites_cell_small[_id_cell_temp], cells_delta_sacle[j], cells_small_shadown_posx[j], i < 7, _id_cell_temp);
 
                 cells_temp[i, j] = _cell_temp;
                 celltemp.SetActive(false);
@@ -546,7 +546,7 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
     {
         string _name = "Block" + id;
         GameObject block = ObjectPool.instance.GetObjectForType(_name, false, true);
-        block.transform.localScale = new Vector3(0.4f, 0.4f, 0.4f);
+        block.transform.localScale = new Vector3(Data.scale_bottom, Data.scale_bottom, Data.scale_bottom);
         int _index_child_block = 0;
 
         if (posx == -2f)

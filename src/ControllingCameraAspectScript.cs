@@ -8,7 +8,7 @@ public class ControllingCameraAspectScript : MonoBehaviour
         // 0.8, giving a height of 0.8 with y = 0.1.
         float targetaspect = 0.5625f; //9/16
 
-        float windowaspect = (float)Screen.width / (float)Screen.height;
+        float windowaspect = (float)Screen.width / Screen.height;
         float scaleheight = windowaspect / targetaspect;
 
 
