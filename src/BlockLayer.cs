@@ -50,7 +50,7 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
     public Image image_button_sound;
     public GameObject viewVideo;
     private bool is_view_video = false;
-    private bool allow_have_id_seven = false;
+    private bool allow_have_id_three = false;
     private List<GameObject> list_sugget_cells;
     public float[] cells_small_x;
     public float[] cells_small_y;
@@ -120,7 +120,7 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
         blocks = new List<BlockNew>();
         cells = create_cells(Data.col_row, transform);
         effects = create_cells(Data.col_row, effect_objs.transform);
-        allow_have_id_seven = false;
+        allow_have_id_three = false;
 
         list_sugget_cells = new List<GameObject>();
 
@@ -221,16 +221,16 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
     {
         count_block = 3;
         float[] x_spawn = new float[]{ -2f, 0f, 2f };
-        bool _temp_have_id_seven = false;
+        bool _temp_have_id_three = false;
 
         // Flips on every refill, so id 3 may only be drawn on alternating refills unless one was
         // drawn on the last one.
-        allow_have_id_seven = !allow_have_id_seven;
+        allow_have_id_three = !allow_have_id_three;
 
         for (int i = 0; i < count_block; i++)
         {
             int idRandom = 0;
-            if (allow_have_id_seven)
+            if (allow_have_id_three)
             {
                 do
                 {
@@ -248,7 +248,7 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
                     {
                         idRandom = UnityEngine.Random.Range(0, 14);
                     }
-                } while (idRandom == 3 && _temp_have_id_seven == true);
+                } while (idRandom == 3 && _temp_have_id_three == true);
             }
             else
             {
@@ -266,13 +266,13 @@ public class BlockLayer : MonoBehaviour, GameOver.IGameOverListener, BInputField
                     {
                         idRandom = UnityEngine.Random.Range(0, 14);
                     }
-                } while (idRandom == 3 && allow_have_id_seven == false);
+                } while (idRandom == 3 && allow_have_id_three == false);
             }
 
             if (idRandom == 3)
             {
-                _temp_have_id_seven = true;
-                allow_have_id_seven = true;
+                _temp_have_id_three = true;
+                allow_have_id_three = true;
             }
 
             // When idtestxxxx is not -1, every spawned block uses that id regardless of the draw.
